@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class CheckpointScript : MonoBehaviour
+{
+    private void OnTriggerEnter(Collider other)
+    {
+        // Only objects carrying CarComunicator score, so wheels and other colliders do not.
+        if (other.TryGetComponent(out CarComunicator waypointCarComunicator))
+        {
+            other.gameObject.transform.parent.GetComponent<CarController>().AddReward(25);
+        }
+    }
+}
