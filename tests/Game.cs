@@ -66,6 +66,11 @@ public class Game
 
     public static GameObject Tile(int x, int z) => Globals.ReturnObjMap()[x, z];
 
+    /// <summary>
+    /// The tile's last child: its road piece or pavement.
+    /// </summary>
+    public static Transform Piece(int x, int z) => Tile(x, z).transform.GetChild(Tile(x, z).transform.childCount - 1);
+
     public static List<string> Children(int x, int z, string tag) =>
         Tile(x, z).transform.Cast<Transform>().Where(c => c.CompareTag(tag)).Select(c => c.name.Replace("(Clone)", "")).ToList();
 
