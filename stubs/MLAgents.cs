@@ -11,12 +11,11 @@ namespace Unity.MLAgents
     public class Agent : MonoBehaviour
     {
         /// <summary>
-        /// The episode ends when StepCount reaches it; 0 means never.
+        /// The episode ends when its step count reaches it; 0 means never.
         /// </summary>
         public int MaxStep;
         float cumulativeReward;
-
-        public int StepCount { get; private set; }
+        int stepCount;
 
         public void AddReward(float increment)
         {
@@ -28,7 +27,7 @@ namespace Unity.MLAgents
         public void EndEpisode()
         {
             cumulativeReward = 0f;
-            StepCount = 0;
+            stepCount = 0;
         }
 
         public virtual void CollectObservations(VectorSensor sensor)
@@ -65,8 +64,8 @@ namespace Unity.MLAgents
                 {
                     Engine.LogException(e, agent.GetType().Name + ".OnActionReceived");
                 }
-                agent.StepCount++;
-                if (agent.MaxStep > 0 && agent.StepCount >= agent.MaxStep)
+                agent.stepCount++;
+                if (agent.MaxStep > 0 && agent.stepCount >= agent.MaxStep)
                 {
                     agent.EndEpisode();
                 }
@@ -85,8 +84,6 @@ namespace Unity.MLAgents.Actuators
         {
             this.array = array;
         }
-
-        public int Length => array.Length;
 
         public T this[int index]
         {

@@ -31,7 +31,7 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
 
-        public float magnitude => (float)Math.Sqrt((double)x * x + (double)y * y + (double)z * z);
+        internal float magnitude => (float)Math.Sqrt((double)x * x + (double)y * y + (double)z * z);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -224,9 +224,7 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static int Abs(int value) => Math.Abs(value);
-        public static float Abs(float value) => Math.Abs(value);
         public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Min(float a, float b) => Math.Min(a, b);
 
         /// <summary>
         /// As Unity: a minimum above the maximum gives the maximum for values above it.

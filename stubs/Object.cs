@@ -243,8 +243,6 @@ namespace UnityEngine
             set { localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
         }
 
-        internal Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
-
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
 
         public int childCount => children.Count;

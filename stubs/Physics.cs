@@ -71,7 +71,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform => collider.transform;
     }
 
@@ -201,7 +200,7 @@ namespace UnityEngine
                 }
                 nearest = distance;
                 found = true;
-                hitInfo = new RaycastHit { collider = collider, point = origin + dir * distance, distance = distance };
+                hitInfo = new RaycastHit { collider = collider, point = origin + dir * distance };
             }
             return found;
         }
