@@ -83,6 +83,9 @@ public class BuildTests
             game.Do("click 3 3");
             Assert.Equal(new[] { piece }, Game.Children(3, 3, "Road"));
         }
+        Assert.Contains("no button building", game.Do("press building"));
+        Assert.True(Globals.ToolIsEqual(toolTypes.roadPaint));
+        // The press over the UI leaves the piece under the mouse as it is.
         game.Do("scroll 3 3 1", "scroll 3 3 1", "press roadErase");
         Transform road = Game.Tile(3, 3).transform.GetChild(Game.Tile(3, 3).transform.childCount - 1);
         Assert.Equal(180, road.rotation.eulerAngles.y);

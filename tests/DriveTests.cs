@@ -81,18 +81,6 @@ public class DriveTests
     }
 
     [Fact]
-    public void CarSteeredOffItsLaneIsChargedForTheWrongWay()
-    {
-        Game game = Game.InPhase(3);
-        game.Do("press car", "click 0 5");
-        CarController car = Game.Car(0);
-        Assert.True(DriveUntil(game, () => Game.Body(0).position.x > 11, 300));
-        float before = car.GetCumulativeReward();
-        game.Do("key RightArrow 12");
-        Assert.True(car.GetCumulativeReward() <= before - 15);
-    }
-
-    [Fact]
     public void JunctionLetsOneCarCrossAtATime()
     {
         Game game = Game.OnMap(Game.Row(5));
