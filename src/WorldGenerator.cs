@@ -172,7 +172,10 @@ public class WorldGenerator : MonoBehaviour
                         if (tempBounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                         {
                             child2.GetComponent<EndPoint>().isUsed = true;
-                            nodesToKeep.Add(endNodes[i]);
+                            // A corner tile can touch two markers; it is kept once, so each pair
+                            // of exits gets one route.
+                            if (!nodesToKeep.Contains(endNodes[i]))
+                                nodesToKeep.Add(endNodes[i]);
                         }
                     }
                 }

@@ -44,6 +44,11 @@ public class RuleTests
         Assert.Equal(new[] { (0, 5), (1, 5), (2, 5), (3, 5), (4, 5), (4, 6), (4, 7), (4, 8), (4, 9) }, routes[0].Select(n => (n.xPosition, n.zPosition)));
         Assert.Null(AStarAlgorithm.FindPath(Globals.ReturnPathMap(), 4, 9, 4, 9));
 
+        // A crossing on a corner touches two end markers, yet its tile is one exit.
+        Game.OnMap(Game.Repeat("click 0 0", 5)).Do("click 1 0", "click 2 0", "click 3 0", "click 4 0", "click 5 0", "click 6 0", "click 7 0", "click 8 0", "click 9 0", "press next");
+        Assert.Equal(3, GameObject.FindGameObjectsWithTag("End").Length);
+        Assert.Equal(2, Globals.ReturnFullPathMap().Count);
+
         // One straight turned across the row leaves no route, and the phase stays.
         Game game = Game.OnMap(Game.Row(5));
         game.Do("scroll 1 5 1", "press next", "press next");
