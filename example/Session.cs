@@ -214,8 +214,7 @@ public class Session
             text.AppendLine("toggle " + toggle.name + ": " + toggle.booleanName + " " + toggle.animator.GetBool(toggle.booleanName).ToString().ToLowerInvariant());
         }
         Camera camera = Camera.main;
-        GameObject world = GameObject.Find("WorldGenerator");
-        if (camera == null || world == null)
+        if (camera == null)
         {
             text.AppendLine("buttons: " + string.Join(" ", buttons.Where(b => b.Value.button.activeInHierarchy).Select(b => b.Key)));
             return text.ToString();
@@ -307,15 +306,7 @@ public class Session
         GameObject canvas = GameObject.Find("Canvas");
         string panel = string.Join(" ", canvas.transform.GetChild(0).Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
         GameObject info = canvas.transform.GetChild(4).gameObject;
-        string text = "ui: panel " + panel;
-        foreach (Transform child in canvas.transform.GetChild(0).GetChild(2))
-        {
-            Image image = child.GetComponent<Image>();
-            if (image != null)
-            {
-                text += ", prop button " + image.sprite.name;
-            }
-        }
+        string text = "ui: panel " + panel + ", prop button " + buttons["environmentNext"].button.GetComponent<Image>().sprite.name;
         text += ", info text " + (info.activeSelf ? "'" + info.GetComponent<Text>().text + "' playing " + info.GetComponent<Animator>().playingState : "off");
         text += ", car camera " + (canvas.transform.GetChild(2).gameObject.activeSelf ? "on" : "off");
         foreach (GameObject car in Globals.cars)

@@ -209,9 +209,8 @@ namespace UnityEngine
             {
                 Vector3 worldPosition = position;
                 Quaternion worldRotation = rotation;
-                parentField?.children.Remove(this);
-                parentField = value;
-                value?.children.Add(this);
+                Detach();
+                Attach(value);
                 position = worldPosition;
                 rotation = worldRotation;
             }
