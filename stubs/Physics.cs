@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's physics: box colliders, raycasts and a plain step with no gravity
-// (bodies drive on their wheel colliders, overlaps send trigger and collision messages). Not
-// Unity's code.
+// Stand-in for the Unity engine's physics: box colliders, raycasts and a plain step (bodies drive
+// on their wheel colliders and fall where no solid box lies below them, overlaps send trigger and
+// collision messages). Not Unity's code.
 using System;
 using System.Collections.Generic;
 
@@ -76,13 +76,15 @@ namespace UnityEngine
 
     /// <summary>
     /// Drives on the wheel colliders below it: motor torque pushes along the forward axis in the
-    /// ground plane, brake torque slows, the front wheels' steer angle turns it.
+    /// ground plane, brake torque slows, the front wheels' steer angle turns it; off the ground it
+    /// falls.
     /// </summary>
     public class Rigidbody : Component
     {
         public float mass = 1f;
         public Vector3 centerOfMass;
         public Vector3 velocity;
+        const float Gravity = 9.81f;
 
         internal void Drive(float deltaTime)
         {
@@ -96,7 +98,8 @@ namespace UnityEngine
             {
                 motor += wheel.motorTorque / wheel.radius;
                 brake += wheel.brakeTorque / wheel.radius;
-                float z = transform.InverseTransformPoint(wheel.transform.position).z;
+                // World units along the body, so a scaled body keeps its wheel base.
+                float z = Vector3.Dot(wheel.transform.position - transform.position, transform.forward);
                 if (z > 0)
                 {
                     steer += wheel.steerAngle;
@@ -118,13 +121,30 @@ namespace UnityEngine
                 double turn = speed * Math.Tan(steer / front * Math.PI / 180.0) / wheelBase * deltaTime * 180.0 / Math.PI;
                 transform.rotation = Quaternion.AngleAxis((float)turn, Vector3.up) * transform.rotation;
             }
-            velocity = Flat(transform.forward) * speed;
+            // With no solid box straight below, the body falls; over a tile it keeps its height.
+            float fall = Grounded() ? 0 : velocity.y - Gravity * deltaTime;
+            velocity = Flat(transform.forward) * speed + new Vector3(0, fall, 0);
             transform.position += velocity * deltaTime;
             foreach (WheelCollider wheel in wheels)
             {
                 wheel.rpm = speed / (2 * Mathf.PI * wheel.radius) * 60f;
                 wheel.spin = (wheel.spin + wheel.rpm * 6f * deltaTime) % 360f;
             }
+        }
+
+        /// <summary>
+        /// A ray straight down from the body meets a non-trigger box that is not its own.
+        /// </summary>
+        bool Grounded()
+        {
+            foreach (Collider collider in Engine.LiveComponents<Collider>())
+            {
+                if (!collider.isTrigger && collider.attachedRigidbody != this && Physics.Enter(collider.bounds, transform.position, new Vector3(0, -1, 0), out _))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         static Vector3 Flat(Vector3 direction) => new Vector3(direction.x, 0, direction.z).normalized;
@@ -208,7 +228,7 @@ namespace UnityEngine
         /// <summary>
         /// Slab test: the distance along the ray at which it enters the box.
         /// </summary>
-        static bool Enter(Bounds box, Vector3 origin, Vector3 dir, out float distance)
+        internal static bool Enter(Bounds box, Vector3 origin, Vector3 dir, out float distance)
         {
             double near = 0, far = double.MaxValue;
             float[] o = { origin.x, origin.y, origin.z }, d = { dir.x, dir.y, dir.z };

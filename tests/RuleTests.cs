@@ -84,8 +84,10 @@ public class RuleTests
         Assert.Equal(48.25f, Game.Body(0).position.z, 2);
         Assert.InRange(car.GetCumulativeReward(), -1, 25);
 
-        Game.Body(0).position = new Vector3(30, -30, 48.25f);
-        game.Do("wait 1");
+        // Reversing off the map's edge, it falls with nothing below it.
+        game.Do("key DownArrow 150");
+        Assert.InRange(Game.Body(0).position.y, -20, 0);
+        game.Do("wait 100");
         Assert.Equal(1.5f, Game.Body(0).position.y, 2);
         Assert.Equal(0, Game.Body(0).position.x, 2);
         Assert.InRange(car.GetCumulativeReward(), -1, 25);
@@ -121,14 +123,18 @@ public class RuleTests
 
     /// <summary>
     /// A Crossing2 on 4 5 of the row, turned by quarter turns, with a car from the left edge
-    /// released into it.
+    /// released into it, going straight on or, with its exit moved to 4 4, turning right.
     /// </summary>
-    static Game CrossingWithCar(int quarterTurns)
+    static Game CrossingWithCar(int quarterTurns, bool turnRight = false)
     {
         Game game = Game.OnMap(Game.Row(5));
         game.Do(Game.Repeat("click 4 5", 5));
         game.Do(Game.Repeat("scroll 4 5 1", quarterTurns));
         game.Do("press next", "press next", "press next", "press car", "click 0 5");
+        if (turnRight)
+        {
+            Game.Car(0).path[5] = new PathNode(4, 4);
+        }
         Game.Car(0).currentNode = 4;
         Place(0, 37, 48.25f);
         game.Do("wait 2");
@@ -136,19 +142,24 @@ public class RuleTests
     }
 
     [Fact]
-    public void WallIndexFollowsThePieceRotation()
+    public void WallIndexFollowsThePieceRotationAndRouteFollowsTheExit()
     {
         // Entering heading +x is side 3; the turned pieces shift it as SmartRoad's switch says.
         int[] expected = { 3, 0, 2, 1 };
         for (int turns = 0; turns < 4; turns++)
         {
-            CrossingWithCar(turns);
-            Transform crossing = Game.Piece(4, 5);
-            Assert.Equal(turns * 90, crossing.rotation.eulerAngles.y);
-            Assert.Equal(Game.Car(0), crossing.GetComponent<SmartRoad>().currentCar);
-            Transform walls = crossing.GetChild(crossing.childCount - 1);
-            Assert.Equal(new[] { expected[turns] }, Enumerable.Range(0, 4).Where(i => walls.GetChild(i).gameObject.activeSelf));
-            Assert.True(walls.GetChild(expected[turns]).GetChild(0).gameObject.activeSelf);
+            // Route 0 straight on, route 1 a right turn: the exit lies beyond the body's +-10.
+            for (int route = 0; route < 2; route++)
+            {
+                CrossingWithCar(turns, route == 1);
+                Transform crossing = Game.Piece(4, 5);
+                Assert.Equal(turns * 90, crossing.rotation.eulerAngles.y);
+                Assert.Equal(Game.Car(0), crossing.GetComponent<SmartRoad>().currentCar);
+                Transform walls = crossing.GetChild(crossing.childCount - 1);
+                Assert.Equal(new[] { expected[turns] }, Enumerable.Range(0, 4).Where(i => walls.GetChild(i).gameObject.activeSelf));
+                Transform group = walls.GetChild(expected[turns]);
+                Assert.Equal(new[] { route }, Enumerable.Range(0, 3).Where(i => group.GetChild(i).gameObject.activeSelf));
+            }
         }
     }
 
