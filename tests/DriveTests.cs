@@ -94,11 +94,9 @@ public class DriveTests
         Assert.False(second.isBreaking);
         // Heading -x is entry 2; straight on is route 0.
         Transform walls = junction.transform.GetChild(junction.transform.childCount - 1);
-        Assert.Equal(new[] { 2 }, Active(walls));
-        Assert.Equal(new[] { 0 }, Active(walls.GetChild(2)));
+        Assert.Equal(new[] { 2 }, Game.Active(walls));
+        Assert.Equal(new[] { 0 }, Game.Active(walls.GetChild(2)));
     }
-
-    static int[] Active(Transform group) => Enumerable.Range(0, group.childCount).Where(i => group.GetChild(i).gameObject.activeSelf).ToArray();
 
     [Fact]
     public void RoundaboutQuadrantReleasesItsCarsOnceItsZoneIsEmpty()

@@ -74,6 +74,11 @@ public class Game
     public static List<string> Children(int x, int z, string tag) =>
         Tile(x, z).transform.Cast<Transform>().Where(c => c.CompareTag(tag)).Select(c => c.name.Replace("(Clone)", "")).ToList();
 
+    /// <summary>
+    /// The indices of the group's active children, as a wall group's entries or routes.
+    /// </summary>
+    public static int[] Active(Transform group) => Enumerable.Range(0, group.childCount).Where(i => group.GetChild(i).gameObject.activeSelf).ToArray();
+
     public static CarController Car(int index) => Globals.cars[index].GetComponent<CarController>();
 
     public static Transform Body(int index) => Globals.cars[index].transform.GetChild(0);

@@ -156,9 +156,9 @@ public class RuleTests
                 Assert.Equal(turns * 90, crossing.rotation.eulerAngles.y);
                 Assert.Equal(Game.Car(0), crossing.GetComponent<SmartRoad>().currentCar);
                 Transform walls = crossing.GetChild(crossing.childCount - 1);
-                Assert.Equal(new[] { expected[turns] }, Enumerable.Range(0, 4).Where(i => walls.GetChild(i).gameObject.activeSelf));
+                Assert.Equal(new[] { expected[turns] }, Game.Active(walls));
                 Transform group = walls.GetChild(expected[turns]);
-                Assert.Equal(new[] { route }, Enumerable.Range(0, 3).Where(i => group.GetChild(i).gameObject.activeSelf));
+                Assert.Equal(new[] { route }, Game.Active(group));
             }
         }
     }
