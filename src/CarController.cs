@@ -192,10 +192,10 @@ public class CarController : Agent
     {
         // Speed from wheel rpm: circumference times rpm times 60 divided by 1000.
         currentSpeed = 2 * Mathf.PI * frontDW.radius * frontDW.rpm * 60 / 1000;
-        if (currentSpeed < maxSpeed && isBreaking == false)
+        if (Mathf.Abs(currentSpeed) < maxSpeed && isBreaking == false)
         {
             // Torque adds up on every step while accelerating, so it keeps growing until maxSpeed
-            // is reached or braking begins.
+            // is reached either way or braking begins.
             frontDW.motorTorque = frontPW.motorTorque = frontPW.motorTorque + forwardAmount;
         }
         else

@@ -43,7 +43,11 @@ public class ClickOn : MonoBehaviour
         {
             if (!child.transform.CompareTag("End"))
             {
-                childsCount++;
+                // Only a road moves the variant on; other children are cleared all the same.
+                if (child.transform.CompareTag("Road"))
+                {
+                    childsCount++;
+                }
                 Destroy(child.gameObject);
             }
         }

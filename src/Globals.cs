@@ -166,7 +166,14 @@ public class Globals : MonoBehaviour
 
     public static void RemoveCar(GameObject oldCar)
     {
+        int index = cars.IndexOf(oldCar);
         cars.Remove(oldCar);
+        // The index follows the viewed car when one before it goes, and stays in the list when
+        // the viewed last one goes.
+        if (index >= 0 && carIndex > 0 && (index < carIndex || carIndex >= cars.Count))
+        {
+            carIndex--;
+        }
     }
     #endregion
 
@@ -302,6 +309,9 @@ public class Globals : MonoBehaviour
         }
         else
         {
+            // The viewed car's camera is unhooked and turned off too, as NextCamera does.
+            cars[carIndex].transform.GetChild(0).GetChild(4).GetComponent<Camera>().targetTexture = null;
+            cars[carIndex].transform.GetChild(0).GetChild(4).GetComponent<Camera>().gameObject.SetActive(false);
             carCameraUI.SetActive(false);
         }
     }

@@ -42,14 +42,14 @@ public class MouseFunctions : MonoBehaviour
                 if (Camera.main.orthographic)
                 {
                     // Scrolling applies only inside 1 to cameraBaseSize; out of range, the size
-                    // snaps to 5 if below 5, or else to cameraBaseSize.
+                    // snaps to 1 if below 1, or else to cameraBaseSize.
                     if (Camera.main.orthographicSize >= 1 && Camera.main.orthographicSize <= cameraBaseSize)
                     {
                         Camera.main.orthographicSize -= Input.GetAxis("Mouse ScrollWheel") * 2;
                     }
-                    else if (Camera.main.orthographicSize < 5.0f)
+                    else if (Camera.main.orthographicSize < 1.0f)
                     {
-                        Camera.main.orthographicSize = 5.0f;
+                        Camera.main.orthographicSize = 1.0f;
                     }
                     else
                     {
@@ -164,9 +164,9 @@ public class MouseFunctions : MonoBehaviour
                     {
                         Camera.main.orthographicSize -= Input.GetAxis("Mouse ScrollWheel") * 2;
                     }
-                    else if (Camera.main.orthographicSize < 5.0f)
+                    else if (Camera.main.orthographicSize < 1.0f)
                     {
-                        Camera.main.orthographicSize = 5.0f;
+                        Camera.main.orthographicSize = 1.0f;
                     }
                     else
                     {
@@ -270,9 +270,9 @@ public class MouseFunctions : MonoBehaviour
                     {
                         Camera.main.orthographicSize -= Input.GetAxis("Mouse ScrollWheel") * 2;
                     }
-                    else if (Camera.main.orthographicSize < 5.0f)
+                    else if (Camera.main.orthographicSize < 1.0f)
                     {
-                        Camera.main.orthographicSize = 5.0f;
+                        Camera.main.orthographicSize = 1.0f;
                     }
                     else
                     {
@@ -376,9 +376,9 @@ public class MouseFunctions : MonoBehaviour
                     {
                         Camera.main.orthographicSize -= Input.GetAxis("Mouse ScrollWheel") * 2;
                     }
-                    else if (Camera.main.orthographicSize < 5.0f)
+                    else if (Camera.main.orthographicSize < 1.0f)
                     {
-                        Camera.main.orthographicSize = 5.0f;
+                        Camera.main.orthographicSize = 1.0f;
                     }
                     else
                     {

@@ -1,17 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on a child named "00Check", "01Check", "10Check" or "11Check" and forwards trigger contacts
+/// Sits on a child named "00Check", "01Check", "10Check" or "11Check" and forwards car contacts
 /// to the matching list on the parent RoundaboutScript; any other name only logs an error.
 /// </summary>
 public class RoundaboutPartCheck : MonoBehaviour
 {
     /// <summary>
-    /// Every collider is passed on, not just cars, so the lists can hold any object that touches
-    /// the trigger.
+    /// Only car bodies are passed on, since Update clears braking through their parent's
+    /// CarController.
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
+        if (!other.CompareTag("Car") || other.transform.parent.GetComponent<CarController>() == null)
+        {
+            return;
+        }
         switch (this.gameObject.name)
         {
             case "00Check":
@@ -92,8 +96,8 @@ public class RoundaboutPartCheck : MonoBehaviour
             return;
         }
 
-        // With the zone empty, every car in this quadrant's list has braking cleared; it is
-        // assumed each entry is a car body whose parent holds a CarController.
+        // With the zone empty, every car in this quadrant's list has braking cleared; each entry
+        // is a car body whose parent holds a CarController.
         if (transform.GetChild(0).GetComponent<RoundaboutPartColliderCheck>().ReturnColliders().Count == 0)
         {
             switch (this.gameObject.name)

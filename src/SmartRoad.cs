@@ -20,8 +20,9 @@ public class SmartRoad : MonoBehaviour
         {
             CarController car = other.transform.parent.GetComponent<CarController>();
 
-            // The car already crossing is not queued again when another of its colliders enters.
-            if (car != null && car != currentCar)
+            // A car already crossing or waiting is not queued again when another of its colliders
+            // enters.
+            if (car != null && car != currentCar && !traficQ.Contains(car))
             {
                 traficQ.Enqueue(car);
                 car.isBreaking = true;
@@ -64,18 +65,17 @@ public class SmartRoad : MonoBehaviour
         // The exit node's cell is taken into the car body's local space, so its x says whether the
         // exit is ahead or to one side.
         localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
-        // side 0 is straight on within ±10, 1 is x above 10, 2 is x below -10. At exactly ±10 side
-        // stays -1 and GetChild(-1) throws.
+        // side 0 is straight on within ±10, 1 is x from 10 up, 2 is x from -10 down.
         int side = -1;
         if (localP.x > -10 && localP.x < 10)
         {
             side = 0;
         }
-        else if (localP.x < -10)
+        else if (localP.x <= -10)
         {
             side = 2;
         }
-        else if (localP.x > 10)
+        else if (localP.x >= 10)
         {
             side = 1;
         }
@@ -83,11 +83,11 @@ public class SmartRoad : MonoBehaviour
         // currentNode ≥ 1 and a next node on the path.
         int WallIndex = Globals.ReturnSide(new Vector3(currentCar.path[currentCar.currentNode - 1].xPosition, 4, currentCar.path[currentCar.currentNode - 1].zPosition) * Globals.PlaneBounds.x, new Vector3(currentCar.path[currentCar.currentNode].xPosition, 4, currentCar.path[currentCar.currentNode].zPosition) * Globals.PlaneBounds.x);
         // The wall children are laid out for an unrotated piece, so the index is shifted by the
-        // piece's y rotation. Exact float matches on 90, 180 and 270 only; any other angle takes
-        // the default single step.
-        if (this.gameObject.transform.rotation.eulerAngles.y != 0)
+        // piece's y rotation, rounded to whole degrees since a quarter turn reads slightly off;
+        // only 90, 180 and 270 have their own case, any other angle takes the default single step.
+        if (Mathf.RoundToInt(this.gameObject.transform.rotation.eulerAngles.y) % 360 != 0)
         {
-            switch (this.gameObject.transform.rotation.eulerAngles.y)
+            switch (Mathf.RoundToInt(this.gameObject.transform.rotation.eulerAngles.y))
             {
                 case 180:
                     {

@@ -17,7 +17,7 @@ public class SmartRoundabout : MonoBehaviour
         {
             CarController car = other.transform.parent.GetComponent<CarController>();
 
-            if (car != null && car != currentCar)
+            if (car != null && car != currentCar && !traficQ.Contains(car))
             {
                 traficQ.Enqueue(car);
                 car.isBreaking = true;
@@ -41,18 +41,17 @@ public class SmartRoundabout : MonoBehaviour
             localP -= new Vector3(currentCar.path[currentCar.currentNode - 1].xPosition, 5f, currentCar.path[currentCar.currentNode - 1].zPosition) * Globals.PlaneBounds.z;
             Globals.SetActiveAllChildren(this.gameObject.transform.GetChild(this.gameObject.transform.childCount - 1).GetChild(WallIndex), false);
             localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
-            // Same thresholds as SmartRoad: exactly ±10 leaves side at -1, and GetChild(-1) then
-            // throws.
+            // Same thresholds as SmartRoad.
             int side = -1;
             if (localP.x > -10 && localP.x < 10)
             {
                 side = 0;
             }
-            else if (localP.x < -10)
+            else if (localP.x <= -10)
             {
                 side = 2;
             }
-            else if (localP.x > 10)
+            else if (localP.x >= 10)
             {
                 side = 1;
             }

@@ -224,6 +224,8 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static int Abs(int value) => Math.Abs(value);
+        public static float Abs(float value) => Math.Abs(value);
+        public static int RoundToInt(float value) => (int)Math.Round(value);
         public static int Min(int a, int b) => Math.Min(a, b);
 
         /// <summary>

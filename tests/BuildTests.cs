@@ -217,6 +217,16 @@ public class BuildTests
         Assert.Equal(2, Rendering(game));
         game.Do("press camera");
         Assert.False(panel.activeSelf);
+        Assert.All(Globals.cars, car => Assert.False(car.transform.GetChild(0).GetChild(4).gameObject.activeSelf));
+        // On again, only the first car's camera renders.
+        game.Do("press camera");
+        Assert.Equal(0, Rendering(game));
+
+        // The viewed last car leaves the list, and next goes on from the one before it.
+        game.Do("press cameraBack");
+        Globals.RemoveCar(Globals.cars[2]);
+        game.Do("press cameraNext");
+        Assert.Equal(0, Rendering(game));
     }
 
     /// <summary>

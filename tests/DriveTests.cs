@@ -45,8 +45,14 @@ public class DriveTests
         Assert.InRange(Game.Body(0).rotation.eulerAngles.y, 45, 89);
         game.Do("key RightArrow 10");
         Assert.InRange(Game.Body(0).rotation.eulerAngles.y, 91, 135);
-        game.Do("key DownArrow 300");
-        Assert.True(car.currentSpeed < 0);
+        float slowest = 0;
+        for (int i = 0; i < 300; i++)
+        {
+            game.Do("key DownArrow 1");
+            slowest = Math.Min(slowest, car.currentSpeed);
+        }
+        // Reverse speeds up to maxSpeed and no further.
+        Assert.InRange(slowest, -car.maxSpeed - 1, -car.maxSpeed);
         Assert.Contains("Car", game.Do("show"));
     }
 
@@ -90,18 +96,29 @@ public class DriveTests
         CarController first = Game.Car(0), second = Game.Car(1);
         Assert.True(DriveUntil(game, () => junction.currentCar == first && second.isBreaking, 600));
         Assert.True(DriveUntil(game, () => junction.currentCar == first && second.currentSpeed < 0.5f, 100));
+        // The waiting car leaves the trigger and comes back: it is still queued once.
+        Vector3 waiting = Game.Body(1).position;
+        Game.Body(1).position = waiting + new Vector3(10, 0, 0);
+        game.Do("wait 1");
+        Game.Body(1).position = waiting;
         Assert.True(DriveUntil(game, () => junction.currentCar == second, 300));
         Assert.False(second.isBreaking);
         // Heading -x is entry 2; straight on is route 0.
         Transform walls = junction.transform.GetChild(junction.transform.childCount - 1);
         Assert.Equal(new[] { 2 }, Game.Active(walls));
         Assert.Equal(new[] { 0 }, Game.Active(walls.GetChild(2)));
+        Assert.True(DriveUntil(game, () => junction.currentCar == null, 300));
     }
 
     [Fact]
     public void RoundaboutQuadrantReleasesItsCarsOnceItsZoneIsEmpty()
     {
         Game game = RoundaboutMap();
+        // A loose box that is no car lies in the second car's quadrant.
+        GameObject stray = new GameObject("Stray");
+        stray.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+        stray.AddComponent<Rigidbody>();
+        stray.transform.position = new Vector3(43.5f, 1.5f, 37);
         game.Do("press car", "click 0 4", "click 4 0");
         SmartRoundabout roundabout = Game.Piece(4, 4).GetComponent<SmartRoundabout>();
         RoundaboutPartColliderCheck zone = roundabout.transform.Cast<Transform>().Single(c => c.name == "10Check").GetChild(0).GetComponent<RoundaboutPartColliderCheck>();

@@ -123,13 +123,15 @@ public class RuleTests
 
     /// <summary>
     /// A Crossing2 on 4 5 of the row, turned by quarter turns, with a car from the left edge
-    /// released into it, going straight on or, with its exit moved to 4 4, turning right.
+    /// released into it, going straight on or, with its exit moved to 4 4, turning right. A nudge
+    /// turns the piece a little further, as float rotations read slightly off.
     /// </summary>
-    static Game CrossingWithCar(int quarterTurns, bool turnRight = false)
+    static Game CrossingWithCar(int quarterTurns, bool turnRight = false, float nudge = 0)
     {
         Game game = Game.OnMap(Game.Row(5));
         game.Do(Game.Repeat("click 4 5", 5));
         game.Do(Game.Repeat("scroll 4 5 1", quarterTurns));
+        Game.Piece(4, 5).RotateAround(Game.Tile(4, 5).transform.position, Vector3.up, nudge);
         game.Do("press next", "press next", "press next", "press car", "click 0 5");
         if (turnRight)
         {
@@ -148,17 +150,18 @@ public class RuleTests
         int[] expected = { 3, 0, 2, 1 };
         for (int turns = 0; turns < 4; turns++)
         {
-            // Route 0 straight on, route 1 a right turn: the exit lies beyond the body's +-10.
-            for (int route = 0; route < 2; route++)
+            // Route 0 straight on, route 1 a right turn: the exit lies beyond the body's +-10;
+            // then straight on with the piece a thousandth of a degree short of its turn.
+            for (int route = 0; route < 3; route++)
             {
-                CrossingWithCar(turns, route == 1);
+                CrossingWithCar(turns, route == 1, route == 2 ? -0.001f : 0);
                 Transform crossing = Game.Piece(4, 5);
-                Assert.Equal(turns * 90, crossing.rotation.eulerAngles.y);
+                Assert.Equal(turns * 90, Mathf.RoundToInt(crossing.rotation.eulerAngles.y) % 360);
                 Assert.Equal(Game.Car(0), crossing.GetComponent<SmartRoad>().currentCar);
                 Transform walls = crossing.GetChild(crossing.childCount - 1);
                 Assert.Equal(new[] { expected[turns] }, Game.Active(walls));
                 Transform group = walls.GetChild(expected[turns]);
-                Assert.Equal(new[] { route }, Game.Active(group));
+                Assert.Equal(new[] { route % 2 }, Game.Active(group));
             }
         }
     }
