@@ -53,6 +53,7 @@ public class DriveTests
         }
         // Reverse speeds up to maxSpeed and no further.
         Assert.InRange(slowest, -car.maxSpeed - 1, -car.maxSpeed);
+        Assert.True(car.currentSpeed < 0);
         Assert.Contains("Car", game.Do("show"));
     }
 

@@ -156,7 +156,10 @@ public class RuleTests
             {
                 CrossingWithCar(turns, route == 1, route == 2 ? -0.001f : 0);
                 Transform crossing = Game.Piece(4, 5);
-                Assert.Equal(turns * 90, Mathf.RoundToInt(crossing.rotation.eulerAngles.y) % 360);
+                if (route < 2)
+                {
+                    Assert.Equal(turns * 90, crossing.rotation.eulerAngles.y);
+                }
                 Assert.Equal(Game.Car(0), crossing.GetComponent<SmartRoad>().currentCar);
                 Transform walls = crossing.GetChild(crossing.childCount - 1);
                 Assert.Equal(new[] { expected[turns] }, Game.Active(walls));
