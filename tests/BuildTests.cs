@@ -7,7 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs J1 to J9 and J14, driven through the start with the commands a user types.
+/// The menu, the four build phases, the car tools and the toggle, driven through the start with
+/// the commands a user types.
 /// </summary>
 public class BuildTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs J10 to J13: spawned cars drive by the arrow keys, score and queue.
+/// Spawned cars drive by the arrow keys, score and queue.
 /// </summary>
 public class DriveTests
 {
