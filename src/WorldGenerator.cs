@@ -101,9 +101,9 @@ public class WorldGenerator : MonoBehaviour
                 // tile. The x tests use else-if, so with mapWidth 1 only the left marker appears.
                 if (x == 0)
                 {
-                    GameObject model2 = Instantiate(endPrefab, new Vector3((x - 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, z * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
-                    model2.name = "Endl " + x + " " + z;
-                    model2.transform.localScale *= 4;
+                    GameObject endMarker = Instantiate(endPrefab, new Vector3((x - 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, z * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
+                    endMarker.name = "Endl " + x + " " + z;
+                    endMarker.transform.localScale *= 4;
 
                     if (!endNodes.Contains(pathsMap[x, z]))
                     {
@@ -112,9 +112,9 @@ public class WorldGenerator : MonoBehaviour
                 }
                 else if (x == mapWidth - 1)
                 {
-                    GameObject model2 = Instantiate(endPrefab, new Vector3((x + 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, z * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
-                    model2.name = "Endr " + x + " " + z;
-                    model2.transform.localScale *= 4;
+                    GameObject endMarker = Instantiate(endPrefab, new Vector3((x + 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, z * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
+                    endMarker.name = "Endr " + x + " " + z;
+                    endMarker.transform.localScale *= 4;
 
                     if (!endNodes.Contains(pathsMap[x, z]))
                     {
@@ -126,9 +126,9 @@ public class WorldGenerator : MonoBehaviour
                 // both a side and a bottom marker, while the Contains checks keep it listed once.
                 if (z == 0)
                 {
-                    GameObject model2 = Instantiate(endPrefab, new Vector3(x * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, (z - 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
-                    model2.name = "Endd " + x + " " + z;
-                    model2.transform.localScale *= 4;
+                    GameObject endMarker = Instantiate(endPrefab, new Vector3(x * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, (z - 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
+                    endMarker.name = "Endd " + x + " " + z;
+                    endMarker.transform.localScale *= 4;
 
                     if (!endNodes.Contains(pathsMap[x, z]))
                     {
@@ -137,9 +137,9 @@ public class WorldGenerator : MonoBehaviour
                 }
                 else if (z == mapLength - 1)
                 {
-                    GameObject model2 = Instantiate(endPrefab, new Vector3(x * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, (z + 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
-                    model2.name = "Endu " + x + " " + z;
-                    model2.transform.localScale *= 4;
+                    GameObject endMarker = Instantiate(endPrefab, new Vector3(x * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.x, 1, (z + 1) * mapTilePrefab.GetComponent<MeshRenderer>().bounds.size.z), Quaternion.identity, gameObjectMap[x, z].transform);
+                    endMarker.name = "Endu " + x + " " + z;
+                    endMarker.transform.localScale *= 4;
 
                     if (!endNodes.Contains(pathsMap[x, z]))
                     {
@@ -168,8 +168,7 @@ public class WorldGenerator : MonoBehaviour
                 {
                     if (child2.CompareTag("End"))
                     {
-                        Bounds tempBounds = child.GetComponent<BoxCollider>().bounds;
-                        if (tempBounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
+                        if (child.GetComponent<BoxCollider>().bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                         {
                             child2.GetComponent<EndPoint>().isUsed = true;
                             // A corner tile can touch two markers; it is kept once, so each pair
@@ -205,10 +204,10 @@ public class WorldGenerator : MonoBehaviour
             {
                 if ((endNodes[i].xPosition != endNodes[j].xPosition) || (endNodes[i].zPosition != endNodes[j].zPosition))
                 {
-                    List<PathNode> listT = AStarAlgorithm.FindPath(pathsMap, endNodes[i].xPosition, endNodes[i].zPosition, endNodes[j].xPosition, endNodes[j].zPosition);
-                    if (listT != null)
+                    List<PathNode> path = AStarAlgorithm.FindPath(pathsMap, endNodes[i].xPosition, endNodes[i].zPosition, endNodes[j].xPosition, endNodes[j].zPosition);
+                    if (path != null)
                     {
-                        fullPathMap.Add(listT);
+                        fullPathMap.Add(path);
                     }
                 }
             }
@@ -238,18 +237,18 @@ public class WorldGenerator : MonoBehaviour
     {
         foreach (Transform child in this.transform)
         {
-            int temp = 0;
+            int contentCount = 0;
             foreach (Transform child2 in child)
             {
                 // End markers are not counted, so a tile that holds only markers is treated as
                 // empty.
                 if (!child2.transform.CompareTag("End"))
                 {
-                    temp++;
+                    contentCount++;
                 }
             }
 
-            if (temp == 0)
+            if (contentCount == 0)
             {
                 RoadManager.SpawnPavement(child.transform.position.x, child.transform.position.z, child.transform);
             }
@@ -281,16 +280,16 @@ public class WorldGenerator : MonoBehaviour
                     {
                         // Gets the connector bounds of neighbouring tiles; the same list is
                         // fetched again for each child.
-                        List<Bounds> tempList = Globals.ReturnAllAdjacentConnectors(i, j);
+                        List<Bounds> adjacentConnectors = Globals.ReturnAllAdjacentConnectors(i, j);
 
-                        if (tempList.Count > 0)
+                        if (adjacentConnectors.Count > 0)
                         {
                             // Counts every overlap between this tile's connector colliders and a
                             // neighbour's connector, so a straight road linked at both ends scores
                             // 2 and stays.
                             foreach (Transform child3 in child2.GetChild(0).transform)
                             {
-                                foreach (Bounds bound in tempList)
+                                foreach (Bounds bound in adjacentConnectors)
                                 {
                                     if (child3.GetComponent<BoxCollider>().bounds.Intersects(bound))
                                     {
