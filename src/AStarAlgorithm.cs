@@ -8,11 +8,11 @@ using UnityEngine;
 public static class AStarAlgorithm
 {
     /// <summary>
-    /// MS is the cost of a straight step, MD of a diagonal step, roughly ten times 1 and sqrt(2) so
-    /// costs stay integers.
+    /// The cost of a straight step and of a diagonal step, roughly ten times 1 and sqrt(2) so costs
+    /// stay integers.
     /// </summary>
-    private const int MS = 10;
-    private const int MD = 14;
+    private const int MoveStraightCost = 10;
+    private const int MoveDiagonalCost = 14;
     /// <summary>
     /// Open and closed lists are static and rebuilt on every call, so two searches must not run at
     /// the same time.
@@ -98,13 +98,12 @@ public static class AStarAlgorithm
         return null;
     }
     /// <summary>
-    /// Only the four orthogonal neighbours are tested, so the diagonal cost MD only ever appears in
-    /// the heuristic.
+    /// Only the four orthogonal neighbours are tested, so the diagonal cost only ever appears in the
+    /// heuristic.
     /// </summary>
     private static List<PathNode> GetNeighbourList(PathNode[,] map, PathNode Node)
     {
         List<PathNode> neighboursList = new List<PathNode>();
-        Bounds bounds;
         // Each bounds check keeps the neighbour lookup inside the grid.
         if (Node.xPosition - 1 >= 0)
         {
@@ -113,8 +112,7 @@ public static class AStarAlgorithm
             {
                 foreach (Transform child2 in Globals.ReturnConnectors(Node.xPosition - 1, Node.zPosition).transform)
                 {
-                    bounds = child1.GetComponent<BoxCollider>().bounds;
-                    if (bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
+                    if (child1.GetComponent<BoxCollider>().bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                     {
                         // A neighbour is added once per overlapping connector pair, so it may
                         // appear more than once; the gCost comparison makes repeats harmless.
@@ -130,8 +128,7 @@ public static class AStarAlgorithm
             {
                 foreach (Transform child2 in Globals.ReturnConnectors(Node.xPosition + 1, Node.zPosition).transform)
                 {
-                    bounds = child1.GetComponent<BoxCollider>().bounds;
-                    if (bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
+                    if (child1.GetComponent<BoxCollider>().bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                     {
                         neighboursList.Add(map[Node.xPosition + 1, Node.zPosition]);
                     }
@@ -145,8 +142,7 @@ public static class AStarAlgorithm
             {
                 foreach (Transform child2 in Globals.ReturnConnectors(Node.xPosition, Node.zPosition - 1).transform)
                 {
-                    bounds = child1.GetComponent<BoxCollider>().bounds;
-                    if (bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
+                    if (child1.GetComponent<BoxCollider>().bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                     {
                         neighboursList.Add(map[Node.xPosition, Node.zPosition - 1]);
                     }
@@ -160,8 +156,7 @@ public static class AStarAlgorithm
             {
                 foreach (Transform child2 in Globals.ReturnConnectors(Node.xPosition, Node.zPosition + 1).transform)
                 {
-                    bounds = child1.GetComponent<BoxCollider>().bounds;
-                    if (bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
+                    if (child1.GetComponent<BoxCollider>().bounds.Intersects(child2.GetComponent<BoxCollider>().bounds))
                     {
                         neighboursList.Add(map[Node.xPosition, Node.zPosition + 1]);
                     }
@@ -181,7 +176,7 @@ public static class AStarAlgorithm
         int zDist = Mathf.Abs(Node1.zPosition - Node2.zPosition);
         int remainingDist = Mathf.Abs(xDist - zDist);
 
-        return MD * Mathf.Min(xDist, zDist) + MS * remainingDist;
+        return MoveDiagonalCost * Mathf.Min(xDist, zDist) + MoveStraightCost * remainingDist;
     }
     /// <summary>
     /// Linear scan; on ties the earliest node in the list wins. Expects a non-empty list, which the
