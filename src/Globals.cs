@@ -389,8 +389,7 @@ public class Globals : MonoBehaviour
         {
             environmentIndex++;
         }
-        Sprite newEnvColor = EnvironmentManager.ReturnEnvironmentSprite(environmentIndex);
-        environmentButtonImage.GetComponent<Image>().sprite = newEnvColor;
+        environmentButtonImage.GetComponent<Image>().sprite = EnvironmentManager.ReturnEnvironmentSprite(environmentIndex);
     }
 
     // Returns index of environment

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class RoadManager : MonoBehaviour
 {
-    static int number;
+    static int carNumber;
     static int carIndex;
 
     [SerializeField]
@@ -68,17 +68,17 @@ public class RoadManager : MonoBehaviour
     /// </summary>
     public static void SpawnCar(List<PathNode> path)
     {
-        GameObject o = Instantiate(carArray[carIndex], new Vector3(path[0].xPosition * Globals.PlaneBounds.x, 1.5f, path[0].zPosition * Globals.PlaneBounds.z), Quaternion.identity);
+        GameObject car = Instantiate(carArray[carIndex], new Vector3(path[0].xPosition * Globals.PlaneBounds.x, 1.5f, path[0].zPosition * Globals.PlaneBounds.z), Quaternion.identity);
         // Car names are numbered from a static counter shared by all spawns and never reset.
-        o.name = "Car " + number++;
-        o.GetComponent<CarController>().SetDestination(path);
-        o.transform.LookAt(Globals.ReturnObjMap()[path[1].xPosition, path[1].zPosition].transform.position);
-        o.transform.GetChild(0).transform.localPosition += new Vector3(1.75f, 0, 0);
-        Globals.ReturnObjMap()[path[path.Count - 1].xPosition, path[path.Count - 1].zPosition].transform.GetChild(0).GetComponent<EndPoint>().AddCarToEndPoint(o);
+        car.name = "Car " + carNumber++;
+        car.GetComponent<CarController>().SetDestination(path);
+        car.transform.LookAt(Globals.ReturnObjMap()[path[1].xPosition, path[1].zPosition].transform.position);
+        car.transform.GetChild(0).transform.localPosition += new Vector3(1.75f, 0, 0);
+        Globals.ReturnObjMap()[path[path.Count - 1].xPosition, path[path.Count - 1].zPosition].transform.GetChild(0).GetComponent<EndPoint>().AddCarToEndPoint(car);
         // Child 4 of the car body is expected to hold a Camera; it starts switched off.
-        o.transform.GetChild(0).GetChild(4).GetComponent<Camera>().gameObject.SetActive(false);
+        car.transform.GetChild(0).GetChild(4).GetComponent<Camera>().gameObject.SetActive(false);
 
-        Globals.AddCar(o);
+        Globals.AddCar(car);
         // carIndex is never advanced here, so with one car prefab it stays 0 and this reset never
         // fires.
         if (carIndex >= carArray.Count)
