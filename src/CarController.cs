@@ -82,7 +82,7 @@ public class CarController : Agent
             UpdateWheelPoses();
             CheckDistance();
             // A small time penalty each step; over MaxStep steps it totals -1.
-            AddReward((-1f) / MaxStep);
+            AddReward(-1f / MaxStep);
         }
     }
     public override void Heuristic(in ActionBuffers actionsOut)
@@ -113,7 +113,7 @@ public class CarController : Agent
     public void SetDestination(List<PathNode> newPath)
     {
         path = newPath;
-        for (int i = 0; i < (path.Count) - 1; i++)
+        for (int i = 0; i < path.Count - 1; i++)
         {
             Debug.DrawLine(new Vector3(path[i].xPosition, 2f, path[i].zPosition) * Globals.PlaneBounds.x,
             new Vector3(path[i + 1].xPosition, 2f, path[i + 1].zPosition) * Globals.PlaneBounds.z,

@@ -59,12 +59,9 @@ public class SmartRoad : MonoBehaviour
 
     private void SetRoadWall()
     {
-        // These two assignments are overwritten below; only the inverse-transformed point is used.
-        Vector3 localP = new Vector3(currentCar.path[currentCar.currentNode + 1].xPosition, 5f, currentCar.path[currentCar.currentNode + 1].zPosition) * Globals.PlaneBounds.x;
-        localP -= new Vector3(currentCar.path[currentCar.currentNode - 1].xPosition, 5f, currentCar.path[currentCar.currentNode - 1].zPosition) * Globals.PlaneBounds.z;
         // The exit node's cell is taken into the car body's local space, so its x says whether the
         // exit is ahead or to one side.
-        localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
+        Vector3 localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
         // side 0 is straight on within ±10, 1 is x from 10 up, 2 is x from -10 down.
         int side = -1;
         if (localP.x > -10 && localP.x < 10)

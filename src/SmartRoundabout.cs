@@ -36,11 +36,8 @@ public class SmartRoundabout : MonoBehaviour
             int WallIndex = Globals.ReturnSide(new Vector3(currentCar.path[currentCar.currentNode - 1].xPosition, 4, currentCar.path[currentCar.currentNode - 1].zPosition) * Globals.PlaneBounds.x, new Vector3(currentCar.path[currentCar.currentNode].xPosition, 4, currentCar.path[currentCar.currentNode].zPosition) * Globals.PlaneBounds.x);
             this.gameObject.transform.GetChild(this.gameObject.transform.childCount - 1).GetChild(WallIndex).gameObject.SetActive(true);
 
-            // Overwritten below; only the inverse-transformed exit point sets side.
-            Vector3 localP = new Vector3(currentCar.path[currentCar.currentNode + 1].xPosition, 5f, currentCar.path[currentCar.currentNode + 1].zPosition) * Globals.PlaneBounds.x;
-            localP -= new Vector3(currentCar.path[currentCar.currentNode - 1].xPosition, 5f, currentCar.path[currentCar.currentNode - 1].zPosition) * Globals.PlaneBounds.z;
             Globals.SetActiveAllChildren(this.gameObject.transform.GetChild(this.gameObject.transform.childCount - 1).GetChild(WallIndex), false);
-            localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
+            Vector3 localP = currentCar.transform.GetChild(0).InverseTransformPoint(Globals.ReturnObjMap()[currentCar.path[currentCar.currentNode + 1].xPosition, currentCar.path[currentCar.currentNode + 1].zPosition].transform.position);
             // Same thresholds as SmartRoad.
             int side = -1;
             if (localP.x > -10 && localP.x < 10)
