@@ -210,12 +210,12 @@ public class CarController : Agent
         UpdateWheelPose(rearDW, rearDT);
         UpdateWheelPose(rearPW, rearPT);
     }
-    private void UpdateWheelPose(WheelCollider WheelColider, Transform WheelTransform)
+    private void UpdateWheelPose(WheelCollider wheelCollider, Transform wheelTransform)
     {
         Vector3 pos;
         Quaternion quat;
-        WheelColider.GetWorldPose(out pos, out quat);
-        WheelTransform.rotation = quat;
+        wheelCollider.GetWorldPose(out pos, out quat);
+        wheelTransform.rotation = quat;
     }
     private void Start()
     {
